@@ -9,7 +9,7 @@ using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 
 using WINAPP.Module;
-using WINAPP.Module.BusinessObjects;
+using WINAPP.Module;
 
 namespace WINAPP.Module.Win
 {
@@ -288,7 +288,7 @@ namespace WINAPP.Module.Win
 					   // Unlike the other imports, no key is copied from the sheet into the new
 					   // project. A row whose key is not found still becomes a new project with a
 					   // key chosen by the Project class, so the sheet's key is not kept.
-					   Project newProject = new WINAPP.Module.BusinessObjects.Project(View.ObjectSpace.Session);
+					   Project newProject = new WINAPP.Module.Project(View.ObjectSpace.Session);
 					   // Generate ID automatically
                        newProject.ProjectName = columnProjectName;
                        newProject.ReferenceNo = columnReferenceNo;
