@@ -35,9 +35,8 @@ namespace WINAPP.Module {
                 if (last_upd_user == null) {
                     return "";
                 }
-                // Example: "adminat : 05/03/2011 14:07". No space is inserted between the user
-                // name and "at".
-                return last_upd_user + "at : " + last_upd_ts.ToString("dd/MM/yyyy HH:mm");
+                // Example: "admin at : 05/03/2011 14:07".
+                return last_upd_user + " at : " + last_upd_ts.ToString("dd/MM/yyyy HH:mm");
             }
         }
         protected Customer customer;

@@ -99,7 +99,7 @@ namespace DevExpress.Persistent.BaseImpl
         public PersistentPermission AddPermission(object permission)
         {
             PersistentPermission stored = new PersistentPermission(Session);
-            stored.Permission = permission;
+            stored.SerializedPermission = PermissionText.Format(permission);
             PersistentPermissions.Add(stored);
             return stored;
         }
@@ -124,11 +124,7 @@ namespace DevExpress.Persistent.BaseImpl
             get { return serializedPermission; }
             set { SetPropertyValue("SerializedPermission", ref serializedPermission, value); }
         }
-        public object Permission
-        {
-            get { return PermissionText.Parse(serializedPermission); }
-            set { SerializedPermission = PermissionText.Format(value); }
-        }
+        public object Permission { get { return PermissionText.Parse(serializedPermission); } }
         public override string ToString() { return serializedPermission; }
     }
 

@@ -58,28 +58,25 @@ namespace DevExpress.Xpo
         public void Delete(object obj)
         {
             PersistentBase target = (PersistentBase)obj;
-            if (!deleted.Add(target)) return;
+            if (deleted.Contains(target)) return;
+            XPClassInfo info = XPClassInfo.Get(target.GetType());
+            var members = info.Collections.Select(c => info.GetCollection(c.Name))
+                .Select(c => new { Collection = c, Items = c.IsManyToMany ? target.GetLinks(c.Name).ToList() : new XPCollection(target, c.Name).Cast<PersistentBase>().ToList() })
+                .ToList();
+            deleted.Add(target);
             changed.Remove(target);
             if (newObjects.Remove(target)) objects.Remove(target);
-            XPClassInfo info = XPClassInfo.Get(target.GetType());
-            foreach (XPCollectionInfo declared in info.Collections)
-            {
-                XPCollectionInfo collection = info.GetCollection(declared.Name);
-                if (collection.IsManyToMany)
+            foreach (var member in members)
+                foreach (PersistentBase item in member.Items)
                 {
-                    foreach (PersistentBase linked in target.GetLinks(collection.Name).ToList())
+                    if (member.Collection.IsManyToMany)
                     {
-                        linked.GetLinks(collection.OtherCollection).Remove(target);
-                        MarkChanged(linked);
+                        item.GetLinks(member.Collection.OtherCollection).Remove(target);
+                        MarkChanged(item);
                     }
-                    continue;
+                    else if (member.Collection.Aggregated) Delete(item);
+                    else member.Collection.ReferenceMember.SetValue(item, null);
                 }
-                foreach (PersistentBase item in new XPCollection(target, collection.Name).Cast<PersistentBase>().ToList())
-                {
-                    if (collection.Aggregated) Delete(item);
-                    else collection.ReferenceMember.SetValue(item, null);
-                }
-            }
         }
 
         /// <summary>Every live object of the type (and the types under it) that fits the criteria,
