@@ -48,7 +48,8 @@ namespace DevExpress.XtraReports.UI
                     c.Format == null ? null : new XAttribute("Format", c.Format)))).ToString();
         }
 
-        /// <summary>One row per object, each cell the column's property path read and formatted.</summary>
+        /// <summary>One row per object, each cell the column's property path read and formatted; an
+        /// unset date is empty.</summary>
         public IList<string[]> GetRows()
         {
             List<string[]> rows = new List<string[]>();
@@ -57,7 +58,7 @@ namespace DevExpress.XtraReports.UI
                 rows.Add(columns.Select(c =>
                 {
                     object value = new OperandProperty(c.Property).Evaluate(item);
-                    return value == null ? "" : c.Format != null ? string.Format(CultureInfo.InvariantCulture, c.Format, value) : value.ToString();
+                    return value == null || value.Equals(DateTime.MinValue) ? "" : c.Format != null ? string.Format(CultureInfo.InvariantCulture, c.Format, value) : value.ToString();
                 }).ToArray());
             return rows;
         }
