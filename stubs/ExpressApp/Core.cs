@@ -161,8 +161,11 @@ namespace DevExpress.ExpressApp
 
     public class ListView : View
     {
+        /// <summary>Id "&lt;Class&gt;_ListView", or "&lt;Owner&gt;_&lt;Collection&gt;_ListView" for a nested list.</summary>
         public ListView(CollectionSource collectionSource, bool isRoot)
-            : base(collectionSource.ObjectType.Name + "_ListView", collectionSource.ObjectSpace, collectionSource.ObjectType, isRoot)
+            : base((collectionSource is PropertyCollectionSource ? ((PropertyCollectionSource)collectionSource).MasterObject.GetType().Name + "_"
+                + ((PropertyCollectionSource)collectionSource).PropertyName : collectionSource.ObjectType.Name) + "_ListView",
+                collectionSource.ObjectSpace, collectionSource.ObjectType, isRoot)
         {
             CollectionSource = collectionSource;
         }

@@ -77,6 +77,7 @@ namespace DevExpress.ExpressApp.Editors
     public abstract class PropertyEditor
     {
         Control control;
+        object lastValue;
         protected PropertyEditor(Type objectType, IModelMemberViewItem model)
         {
             ObjectType = objectType;
@@ -95,14 +96,21 @@ namespace DevExpress.ExpressApp.Editors
         protected abstract object ControlValue { get; set; }
         protected void OnValueChanged() { if (ValueChanged != null) ValueChanged(this, EventArgs.Empty); }
 
+        /// <summary>Whether the control's value differs from the one last read or written (the user changed it).</summary>
+        public bool IsModified { get { return !Equals(ControlValue, lastValue); } }
+
         public void ReadValue()
         {
             ControlValue = CurrentObject == null ? null : Model.Property.GetValue(CurrentObject, null);
+            lastValue = ControlValue;
             Control.Enabled = AllowEdit;
         }
         public void WriteValue()
         {
-            if (CurrentObject != null && AllowEdit) Model.Property.SetValue(CurrentObject, ControlValue, null);
+            if (CurrentObject == null || !AllowEdit) return;
+            object value = ControlValue;
+            Model.Property.SetValue(CurrentObject, value, null);
+            lastValue = value;
         }
     }
 }
