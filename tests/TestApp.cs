@@ -31,6 +31,7 @@ namespace WINAPP.Tests
 
         public void Dispose()
         {
+            UI.CloseAll();
             SecuritySystem.CurrentUser = null;
             File.Delete(FileName);
         }

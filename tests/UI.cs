@@ -42,7 +42,9 @@ namespace WINAPP.Tests
                 }
                 catch (Exception e) { startError = e; }
                 ready.Set();
-                if (startError == null) Application.Run();
+                // mono lets product code start a nested Application.Run(form) here; when that form closes,
+                // mono ends this outer loop too: start it again, the thread lives as long as the process
+                while (startError == null) Application.Run();
             }) { IsBackground = true, Name = "WINAPP.Tests UI" };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
