@@ -182,11 +182,9 @@ namespace WINAPP.Tests
             using (TestApp app = new TestApp())
             {
                 ObjectSpace os = app.NewObjectSpace();
-                User clerk = new User(os.Session) { UserName = "clerk" };
-                clerk.Roles.Add(os.Session.FindObject<Role>(new BinaryOperator("Name", "Users")));
                 new Customer(os.Session) { CustomerID = "C1" };
                 os.CommitChanges();
-                app.Application.Logon("clerk", "");
+                app.LogOnClerk();
                 MainForm main = Main(app);
                 Assert.DoesNotContain(UI.Run(() => main.Navigation.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray()), g => g == "Users and Roles");
                 ListViewControl customers = UI.Run(() => main.ShowListView(typeof(Customer)));

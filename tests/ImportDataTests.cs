@@ -143,13 +143,7 @@ namespace WINAPP.Tests
         {
             using (TestApp app = new TestApp())
             {
-                ObjectSpace os = app.NewObjectSpace();
-                User clerk = new User(os.Session) { UserName = "clerk" };
-                clerk.SetPassword("pw");
-                clerk.Roles.Add(os.Session.FindObject<Role>(new DevExpress.Data.Filtering.BinaryOperator("Name", "Users")));
-                clerk.Roles.Add(new Role(os.Session) { Name = "IMPORT:Project Manager" });
-                os.CommitChanges();
-                app.Application.Logon("clerk", "pw");
+                app.LogOnClerk("IMPORT:Project Manager");
 
                 SingleChoiceAction import;
                 RootListView(app, typeof(Customer), out import);

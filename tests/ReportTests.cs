@@ -62,12 +62,7 @@ namespace WINAPP.Tests
         {
             using (TestApp app = new TestApp())
             {
-                ObjectSpace os = app.NewObjectSpace();
-                User clerk = new User(os.Session) { UserName = "clerk" };
-                clerk.SetPassword("pw");
-                clerk.Roles.Add(os.Session.FindObject<Role>(new BinaryOperator("Name", "Users")));
-                os.CommitChanges();
-                app.Application.Logon("clerk", "pw");
+                app.LogOnClerk();
                 ListView view = new ListView(new CollectionSource(app.NewObjectSpace(), typeof(Customer)), true);
                 SingleChoiceAction reports = StandardReports(app, view);
                 System.Threading.Tasks.Task refused = UI.Post(() => reports.DoExecute(reports.Items.Single()));

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using DevExpress.Data.Filtering;
 using DevExpress.ExpressApp;
+using DevExpress.Persistent.BaseImpl;
 using WINAPP.Win;
 
 namespace WINAPP.Tests
@@ -28,6 +30,19 @@ namespace WINAPP.Tests
         }
 
         public ObjectSpace NewObjectSpace() { return Application.CreateObjectSpace(); }
+
+        /// <summary>Stores the user "clerk" (password "pw") with the role Users and new roles of the
+        /// given names, and logs the clerk on.</summary>
+        public void LogOnClerk(params string[] roles)
+        {
+            ObjectSpace os = NewObjectSpace();
+            User clerk = new User(os.Session) { UserName = "clerk" };
+            clerk.SetPassword("pw");
+            clerk.Roles.Add(os.Session.FindObject<Role>(new BinaryOperator("Name", "Users")));
+            foreach (string role in roles) clerk.Roles.Add(new Role(os.Session) { Name = role });
+            os.CommitChanges();
+            Application.Logon("clerk", "pw");
+        }
 
         public void Dispose()
         {

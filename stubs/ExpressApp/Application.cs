@@ -35,7 +35,6 @@ namespace DevExpress.ExpressApp
                 .Where(t => typeof(ModuleUpdater).IsAssignableFrom(t) && !t.IsAbstract))
             {
                 ModuleUpdater updater = (ModuleUpdater)Activator.CreateInstance(updaterType, unitOfWork, stored);
-                updater.UpdateDatabaseBeforeUpdateSchema();
                 updater.UpdateDatabaseAfterUpdateSchema();
             }
             foreach (ModuleBase module in application.Modules) dataLayer.ModuleVersions[module.Name] = module.Version.ToString();

@@ -53,8 +53,7 @@ namespace DevExpress.ExpressApp
         }
         public UnitOfWork Session { get; private set; }
         public ITypesInfo TypesInfo { get; private set; }
-        public bool IsModified { get { return Session.HasChanges; } }
-        public event EventHandler Committed, Refreshed;
+        public event EventHandler Refreshed;
 
         public IList<T> GetObjects<T>(CriteriaOperator criteria = null) { return GetObjects(typeof(T), criteria).Cast<T>().ToList(); }
         public IList<object> GetObjects(Type type, CriteriaOperator criteria) { return Session.GetObjects(type, criteria); }
@@ -69,12 +68,7 @@ namespace DevExpress.ExpressApp
         }
         public void SetModified(object obj) { if (obj != null) Session.Save(obj); }
         public void Delete(object obj) { Session.Delete(obj); }
-        public void CommitChanges()
-        {
-            Session.CommitChanges();
-            if (Committed != null) Committed(this, EventArgs.Empty);
-        }
-        public void Rollback() { Session.DropChanges(); }
+        public void CommitChanges() { Session.CommitChanges(); }
         /// <summary>Drops what this object space holds, so the views read the stored data again.</summary>
         public void Refresh()
         {
@@ -133,7 +127,6 @@ namespace DevExpress.ExpressApp
 
     public abstract class View : IDisposable
     {
-        object currentObject;
         protected View(string id, ObjectSpace objectSpace, Type objectType, bool isRoot)
         {
             Id = id;
@@ -145,17 +138,7 @@ namespace DevExpress.ExpressApp
         public ObjectSpace ObjectSpace { get; private set; }
         public Type ObjectType { get; private set; }
         public bool IsRoot { get; private set; }
-        public string Caption { get; set; }
-        public object CurrentObject
-        {
-            get { return currentObject; }
-            set
-            {
-                currentObject = value;
-                if (CurrentObjectChanged != null) CurrentObjectChanged(this, EventArgs.Empty);
-            }
-        }
-        public event EventHandler CurrentObjectChanged;
+        public object CurrentObject { get; set; }
         public virtual void Dispose() { }
     }
 
@@ -187,7 +170,7 @@ namespace DevExpress.ExpressApp
         public XafApplication Application { get; set; }
         public IList<ActionBase> Actions { get { return actions; } }
         public bool Active { get; protected set; }
-        public event EventHandler Activated, Deactivated;
+        public event EventHandler Activated;
 
         protected void RegisterActions(IContainer container)
         {
@@ -202,12 +185,7 @@ namespace DevExpress.ExpressApp
             Active = true;
             if (Activated != null) Activated(this, EventArgs.Empty);
         }
-        public void Deactivate()
-        {
-            if (!Active) return;
-            Active = false;
-            if (Deactivated != null) Deactivated(this, EventArgs.Empty);
-        }
+        public void Deactivate() { Active = false; }
     }
 
     /// <summary>A controller of one view; it is active when its TargetViewId (if set) is the view's.</summary>
@@ -235,7 +213,6 @@ namespace DevExpress.ExpressApp.Updating
         }
         public Session Session { get; private set; }
         public Version CurrentDBVersion { get; private set; }
-        public virtual void UpdateDatabaseBeforeUpdateSchema() { }
         public virtual void UpdateDatabaseAfterUpdateSchema() { }
     }
 }

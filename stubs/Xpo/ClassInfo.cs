@@ -117,8 +117,6 @@ namespace DevExpress.Xpo
         public List<XPMemberInfo> Members { get; private set; }
         public List<XPCollectionInfo> Collections { get; private set; }
 
-        public XPMemberInfo FindMember(string name) { return Members.FirstOrDefault(m => m.Name == name || m.Member.Name == name); }
-
         /// <summary>The collection of this name, with the other end of its association resolved.</summary>
         public XPCollectionInfo GetCollection(string name)
         {

@@ -44,9 +44,7 @@ namespace DevExpress.Xpo
 
         public IDataLayer DataLayer { get; private set; }
         public bool IsObjectsLoading { get { return loading > 0; } }
-        public bool IsNewObject(object obj) { return newObjects.Contains(obj); }
         public bool IsObjectToDelete(object obj) { return deleted.Contains(obj); }
-        public bool HasChanges { get { return newObjects.Count + changed.Count + deleted.Count > 0; } }
 
         internal void RegisterNew(PersistentBase obj) { newObjects.Add(obj); objects.Add(obj); }
         internal void MarkChanged(PersistentBase obj) { if (!deleted.Contains(obj) && !IsObjectsLoading) changed.Add(obj); }
