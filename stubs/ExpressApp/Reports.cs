@@ -30,7 +30,7 @@ namespace DevExpress.XtraReports.UI
         public IList<ReportColumn> Columns { get { return columns; } }
         public virtual string DisplayName { get { return DataTypeName; } }
         /// <summary>The objects the report lists.</summary>
-        public virtual IEnumerable DataSource { get; set; }
+        public virtual IEnumerable DataSource { get { return null; } }
 
         public void LoadLayout(Stream stream)
         {
@@ -113,8 +113,7 @@ namespace DevExpress.ExpressApp.Reports
         }
         public override IEnumerable DataSource
         {
-            get { return base.DataSource ?? (ObjectSpace == null || DataType == null ? null : ObjectSpace.GetObjects(DataType, null)); }
-            set { base.DataSource = value; }
+            get { return ObjectSpace == null || DataType == null ? null : ObjectSpace.GetObjects(DataType, null); }
         }
     }
 }
