@@ -32,7 +32,8 @@ namespace DevExpress.ExpressApp.Model
         public PropertyInfo Property { get; private set; }
         public string PropertyName { get { return Property.Name; } }
         /// <summary>The name split into words: "ProjectManagerName" gives "Project Manager Name".</summary>
-        public string Caption { get { return System.Text.RegularExpressions.Regex.Replace(Property.Name, "(?<=[a-z0-9])(?=[A-Z])", " "); } }
+        public string Caption { get { return SplitWords(Property.Name); } }
+        public static string SplitWords(string name) { return System.Text.RegularExpressions.Regex.Replace(name, "(?<=[a-z0-9])(?=[A-Z])", " "); }
         public string EditMask { get { return Custom("EditMask"); } }
         public string DisplayFormat { get { return Custom("DisplayFormat"); } }
         public string PropertyEditorType { get { return Custom("PropertyEditorType"); } }

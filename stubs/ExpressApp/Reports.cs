@@ -109,7 +109,7 @@ namespace DevExpress.ExpressApp.Reports
         public override string DisplayName { get { return ReportName; } }
         public Type DataType
         {
-            get { return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(DataTypeName ?? "")).FirstOrDefault(t => t != null); }
+            get { return DataTypeName == null ? null : DevExpress.Xpo.Session.ResolveType(DataTypeName); }
         }
         public override IEnumerable DataSource
         {

@@ -121,10 +121,7 @@ namespace DevExpress.ExpressApp.Win
             ReadEditors();
         }
 
-        void AddButton(string caption, Action command)
-        {
-            Toolbar.Items.Add(new ToolStripButton(caption, null, (s, e) => ViewActions.Guard(application, command)) { Name = caption });
-        }
+        void AddButton(string caption, Action command) { ViewActions.AddButton(application, Toolbar, caption, command); }
 
         /// <summary>Writes the changed editors, then commits (in a window of its own). False when it failed.</summary>
         bool Save()

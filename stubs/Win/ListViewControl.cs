@@ -60,6 +60,12 @@ namespace DevExpress.ExpressApp.Win
             }
         }
 
+        /// <summary>A toolbar button named after its caption that runs the command through Guard.</summary>
+        public static void AddButton(WinApplication application, ToolStrip toolbar, string caption, Action command)
+        {
+            toolbar.Items.Add(new ToolStripButton(caption, null, (s, e) => Guard(application, command)) { Name = caption });
+        }
+
         /// <summary>Runs a user command; an exception goes to HandleException.</summary>
         public static void Guard(WinApplication application, Action command)
         {
@@ -141,10 +147,7 @@ namespace DevExpress.ExpressApp.Win
 
         void OnDataChanged(object sender, EventArgs e) { Reload(); }
 
-        void AddButton(string caption, Action command)
-        {
-            Toolbar.Items.Add(new ToolStripButton(caption, null, (s, e) => ViewActions.Guard(application, command)) { Name = caption });
-        }
+        void AddButton(string caption, Action command) { ViewActions.AddButton(application, Toolbar, caption, command); }
 
         void New()
         {

@@ -7,7 +7,6 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using DevExpress.ExpressApp.Model;
 using DevExpress.Persistent.Base;
 using DevExpress.Xpo;
@@ -17,7 +16,7 @@ namespace DevExpress.ExpressApp.Win
     public static class ViewInfo
     {
         /// <summary>"MyCountry" gives "My Country".</summary>
-        public static string Caption(Type type) { return Regex.Replace(type.Name, "(?<=[a-z0-9])(?=[A-Z])", " "); }
+        public static string Caption(Type type) { return ModelMemberViewItem.SplitWords(type.Name); }
 
         /// <summary>The public instance properties a view shows, in declaration order, base classes
         /// first; without indexers, the BaseObject key and the members of PersistentBase.</summary>

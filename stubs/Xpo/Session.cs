@@ -81,12 +81,8 @@ namespace DevExpress.Xpo
         /// stored ones first in stored order, then the new ones.</summary>
         public List<object> GetObjects(Type type, CriteriaOperator criteria)
         {
-            foreach (string typeName in DataLayer.TypeNames.ToList())
-            {
-                Type stored = ResolveType(typeName);
-                if (stored != null && type.IsAssignableFrom(stored))
-                    foreach (DataRecord record in DataLayer.GetRecords(typeName).ToList()) Load(record);
-            }
+            foreach (string typeName in StoredTypeNames(type))
+                foreach (DataRecord record in DataLayer.GetRecords(typeName).ToList()) Load(record);
             return objects.Where(o => type.IsInstanceOfType(o) && !deleted.Contains(o) && (ReferenceEquals(criteria, null) || criteria.Fit(o)))
                 .Cast<object>().ToList();
         }
@@ -113,10 +109,9 @@ namespace DevExpress.Xpo
             catch (OverflowException) { return null; }
             PersistentBase held = objects.FirstOrDefault(o => type.IsInstanceOfType(o) && !deleted.Contains(o) && KeyOf(o) == keyText);
             if (held != null) return held;
-            foreach (string typeName in DataLayer.TypeNames.ToList())
+            foreach (string typeName in StoredTypeNames(type))
             {
-                Type stored = ResolveType(typeName);
-                DataRecord record = stored != null && type.IsAssignableFrom(stored) ? DataLayer.FindRecord(typeName, keyText) : null;
+                DataRecord record = DataLayer.FindRecord(typeName, keyText);
                 if (record != null)
                 {
                     PersistentBase found = Load(record);
@@ -278,7 +273,13 @@ namespace DevExpress.Xpo
             return member.Converter != null ? member.Converter.ConvertFromStorageType(value) : value;
         }
 
-        static Type ResolveType(string name)
+        /// <summary>The stored class names of the type and the types under it.</summary>
+        List<string> StoredTypeNames(Type type)
+        {
+            return DataLayer.TypeNames.Where(n => { Type stored = ResolveType(n); return stored != null && type.IsAssignableFrom(stored); }).ToList();
+        }
+
+        internal static Type ResolveType(string name)
         {
             lock (types)
             {
