@@ -165,14 +165,17 @@ namespace WINAPP.Tests
                 ListViewControl tasks = project.NestedLists.Single(l => l.Name == "Tasks");
                 Click(tasks.Toolbar, "New");
                 DetailViewForm task = Detail(typeof(Task));
-                Type(task, "TargetStartDate", "01/02/2025");
+                Type(task, "TargetStartDate", "20/03/2025");
                 Type(task, "Cost", "250");
                 Click(task.Toolbar, "Save and Close");
-                Click(project.Toolbar, "Save");
-                Assert.Equal("250", UI.Run(() => Editor(project, "TotalCost").Control.Text));
+                Click(project.Toolbar, "Save and Close");
                 Project stored = app.NewObjectSpace().GetObjects<Project>().Single();
                 Assert.Equal(new DateTime(2025, 3, 5, 9, 30, 0), stored.MasterScheduleStart);
-                Assert.Equal(new DateTime(2025, 2, 1), stored.TargetStartDate);
+                Assert.Equal(new DateTime(2025, 3, 20), stored.TargetStartDate);
+                Click(UI.Run(() => main.ShowListView(typeof(Project))).Toolbar, "Open");
+                DetailViewForm reopened = Detail(typeof(Project));
+                Assert.Equal("20/03/2025", UI.Run(() => Editor(reopened, "TargetStartDate").Control.Text));
+                Assert.Equal("250", UI.Run(() => Editor(reopened, "TotalCost").Control.Text));
             }
         }
 

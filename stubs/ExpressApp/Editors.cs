@@ -100,10 +100,12 @@ namespace DevExpress.ExpressApp.Editors
         /// <summary>Whether the control's value differs from the one last read or written (the user changed it).</summary>
         public bool IsModified { get { return !Equals(ControlValue, lastValue); } }
 
+        /// <summary>Shows the member's value; only an editor that may write reads the control back.</summary>
         public void ReadValue()
         {
-            ControlValue = CurrentObject == null ? null : Model.Property.GetValue(CurrentObject, null);
-            lastValue = ControlValue;
+            object value = CurrentObject == null ? null : Model.Property.GetValue(CurrentObject, null);
+            ControlValue = value;
+            lastValue = AllowEdit ? ControlValue : value;
             Control.Enabled = AllowEdit;
         }
         public void WriteValue()

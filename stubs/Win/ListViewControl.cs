@@ -178,11 +178,11 @@ namespace DevExpress.ExpressApp.Win
         {
             bool kept = !isNew;
             DetailViewForm detail = new DetailViewForm(application, View.ObjectSpace, element, false, () => { kept = true; AfterNestedChange(); });
-            detail.FormClosed += (s, e) =>
+            detail.FormClosed += (s, e) => ViewActions.Guard(application, () =>
             {
                 if (!kept) View.ObjectSpace.Delete(element);
                 AfterNestedChange();
-            };
+            });
             ShowDetail(detail);
         }
 
