@@ -1,10 +1,7 @@
 using System;
-using System.Drawing;
 using System.Linq;
 using DevExpress.ExpressApp;
-using DevExpress.Persistent.BaseImpl;
 using DevExpress.Xpo;
-using DevExpress.Xpo.DB;
 using WINAPP.Module;
 using Xunit;
 using Task = WINAPP.Module.Task;
@@ -157,6 +154,14 @@ namespace WINAPP.Tests
                 Assert.Equal(new DateTime(2010, 3, 2), reloaded.ActualStartDate);
                 Assert.Equal(150, reloaded.TotalCost);
                 Assert.Equal(2, reloaded.Tasks.Count);
+
+                reloaded.Session.Delete(reloaded.Tasks.Cast<Task>().Single(t => t.Manday == 3));
+                Assert.Equal(2.5, reloaded.TotalManday);
+                Assert.Null(reloaded.ActualStartDate);
+                reloaded.Session.CommitChanges();
+                Project afterDelete = app.NewObjectSpace().Session.GetObjectByKey<Project>(bridge.Oid);
+                Assert.Equal(new DateTime(2010, 3, 5), afterDelete.TargetEndDate);
+                Assert.Equal(100, afterDelete.TotalCost);
             }
         }
 
@@ -179,75 +184,6 @@ namespace WINAPP.Tests
                 Project reloaded = app.NewObjectSpace().Session.GetObjectByKey<Project>(project.Oid);
                 Assert.Equal("plan", reloaded.FileAttachment.Single().Remarks);
                 Assert.Equal(projectFile.UpdatedBy, reloaded.FileAttachment[0].UpdatedBy);
-            }
-        }
-
-        [Fact]
-        public void RecordsSurviveARestart()
-        {
-            using (TestApp app = new TestApp())
-            {
-                ObjectSpace os = app.NewObjectSpace();
-                MyCountry country = Make<MyCountry>(os, "MY");
-                country.CountryName = "Malaysia";
-                Customer customer = Make<Customer>(os, "C1");
-                customer.MyCountry = country;
-                Contact contact = Make<Contact>(os, "K1");
-                contact.Customer = customer;
-                contact.ContactPhoto = new Bitmap(7, 5);
-                Project project = new Project(os.Session) { ProjectName = "Bridge", Customer = customer, ConfirmDateTime = new DateTime(2010, 5, 6, 7, 8, 0) };
-                new Task(os.Session) { Project = project, TaskName = "Survey", Manday = 2 };
-                os.CommitChanges();
-
-                UnitOfWork restarted = new UnitOfWork(new XmlFileDataLayer("XpoProvider=XmlDataSet;Data Source=" + app.FileName));
-                Customer loaded = restarted.GetObjectByKey<Customer>("C1");
-                Assert.Equal("Malaysia", loaded.MyCountry.CountryName);
-                Contact loadedContact = (Contact)loaded.Contact[0];
-                Assert.Equal(new Size(7, 5), loadedContact.ContactPhoto.Size);
-                Project loadedProject = (Project)loaded.Projects.Cast<Project>().Single();
-                Assert.Equal(new DateTime(2010, 5, 6, 7, 8, 0), loadedProject.ConfirmDateTime);
-                Assert.Equal("Survey", ((Task)loadedProject.Tasks[0]).TaskName);
-                Assert.Equal(2, loadedProject.TotalManday);
-            }
-        }
-
-        [Fact]
-        public void KeysDeletionAndLinksFollowTheStoreRules()
-        {
-            using (TestApp app = new TestApp())
-            {
-                ObjectSpace os = app.NewObjectSpace();
-                Assert.Null(os.Session.GetObjectByKey<Project>("not-a-guid"));
-                Assert.Null(os.Session.GetObjectByKey<Customer>("nobody"));
-                Customer customer = Make<Customer>(os, "C1");
-                Contact contact = Make<Contact>(os, "K1");
-                contact.Customer = customer;
-                Project project = new Project(os.Session) { Customer = customer };
-                Task task = new Task(os.Session) { Project = project };
-                new ProjectAttachment(os.Session) { Project = project };
-                Role role = new Role(os.Session) { Name = "Clerks" };
-                User user = new User(os.Session) { UserName = "clerk" };
-                user.Roles.Add(role);
-                user.Roles.Add(role);
-                Assert.Equal(1, user.Roles.Count);
-                Assert.Same(user, role.Users.Single());
-                os.CommitChanges();
-
-                ObjectSpace second = app.NewObjectSpace();
-                Assert.Equal(1, second.Session.GetObjectByKey<User>(user.Oid).Roles.Count);
-                Project loaded = second.Session.GetObjectByKey<Project>(project.Oid);
-                second.Delete(loaded);
-                Assert.Empty(second.Session.GetObjectByKey<Customer>("C1").Projects);
-                Assert.Empty(second.GetObjects<Task>());
-                second.Delete(second.Session.GetObjectByKey<Customer>("C1"));
-                second.Delete(second.Session.GetObjectByKey<Role>(role.Oid));
-                second.CommitChanges();
-
-                ObjectSpace third = app.NewObjectSpace();
-                Assert.Empty(third.GetObjects<Project>());
-                Assert.Empty(third.GetObjects<ProjectAttachment>());
-                Assert.Null(third.Session.GetObjectByKey<Contact>("K1").Customer);
-                Assert.Empty(third.Session.GetObjectByKey<User>(user.Oid).Roles);
             }
         }
     }

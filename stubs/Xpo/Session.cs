@@ -64,6 +64,9 @@ namespace DevExpress.Xpo
             deleted.Add(target);
             changed.Remove(target);
             if (newObjects.Remove(target)) objects.Remove(target);
+            // Leaving its owners' collections clears its references through their setters.
+            foreach (XPMemberInfo reference in info.Members.Where(m => m.IsReference && m.Member.IsDefined(typeof(AssociationAttribute), true)))
+                reference.SetValue(target, null);
             foreach (var member in members)
                 foreach (PersistentBase item in member.Items)
                 {
@@ -92,17 +95,18 @@ namespace DevExpress.Xpo
 
         public T GetObjectByKey<T>(object key) { return (T)GetObjectByKey(typeof(T), key); }
 
-        /// <summary>A key that cannot be turned into the key member's type finds nothing.</summary>
+        /// <summary>A key that cannot be turned into the key member's type finds nothing; a null
+        /// string key finds the record stored under the empty key.</summary>
         public object GetObjectByKey(Type type, object key)
         {
             XPMemberInfo keyMember = XPClassInfo.Get(type).KeyMember;
-            if (key == null || keyMember == null) return null;
+            if (keyMember == null) return null;
             string keyText;
             try
             {
-                object converted = keyMember.MemberType == typeof(Guid) ? (key is Guid ? key : new Guid(key.ToString()))
+                object converted = keyMember.MemberType == typeof(Guid) ? (key is Guid ? key : new Guid(Convert.ToString(key)))
                     : Convert.ChangeType(key, keyMember.MemberType, CultureInfo.InvariantCulture);
-                keyText = ToText(converted);
+                keyText = ToText(converted) ?? "";
             }
             catch (FormatException) { return null; }
             catch (InvalidCastException) { return null; }
@@ -121,7 +125,8 @@ namespace DevExpress.Xpo
             return null;
         }
 
-        /// <summary>Writes every new or changed object (after its OnSaving) and removes the deleted ones.</summary>
+        /// <summary>Writes every new or changed object (after its OnSaving) and removes the deleted
+        /// ones. A key that another record holds is refused before anything is written.</summary>
         public virtual void CommitChanges()
         {
             List<PersistentBase> saved = new List<PersistentBase>();
@@ -138,6 +143,14 @@ namespace DevExpress.Xpo
                     finally { obj.IsSaving = false; }
                     saved.Add(obj);
                 }
+            }
+            ILookup<string, PersistentBase> byKey = saved.ToLookup(ReferenceOf);
+            foreach (PersistentBase obj in saved)
+            {
+                string key = KeyOf(obj);
+                if (obj.storedKey != key && (byKey[ReferenceOf(obj)].Count() > 1 || DataLayer.FindRecord(obj.GetType().FullName, key) != null
+                    && !deleted.Any(d => d.GetType() == obj.GetType() && d.storedKey == key)))
+                    throw new InvalidOperationException("A " + obj.GetType().Name + " with the key '" + key + "' already exists.");
             }
             foreach (PersistentBase obj in deleted)
             {
