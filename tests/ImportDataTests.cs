@@ -6,6 +6,7 @@ using DevExpress.ExpressApp.Actions;
 using DevExpress.Persistent.BaseImpl;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 using WINAPP.Module;
 using Xunit;
 
@@ -14,10 +15,11 @@ namespace WINAPP.Tests
     /// <summary>Import Data on root list views: real .xls files, the real file dialog and message box.</summary>
     public class ImportDataTests
     {
-        /// <summary>Writes an .xls whose sheets each have a header row and then the given rows.</summary>
-        static string Workbook(params Tuple<string, object[][]>[] sheets)
+        static string Workbook(params Tuple<string, object[][]>[] sheets) { return Workbook(new HSSFWorkbook(), ".xls", sheets); }
+
+        /// <summary>Writes a workbook whose sheets each have a header row and then the given rows.</summary>
+        static string Workbook(IWorkbook workbook, string extension, params Tuple<string, object[][]>[] sheets)
         {
-            HSSFWorkbook workbook = new HSSFWorkbook();
             foreach (Tuple<string, object[][]> sheet in sheets)
             {
                 ISheet created = workbook.CreateSheet(sheet.Item1);
@@ -33,7 +35,7 @@ namespace WINAPP.Tests
                     }
                 }
             }
-            string path = Path.Combine(Path.GetTempPath(), "winapp-import-" + Guid.NewGuid().ToString("N") + ".xls");
+            string path = Path.Combine(Path.GetTempPath(), "winapp-import-" + Guid.NewGuid().ToString("N") + extension);
             using (FileStream stream = File.Create(path)) workbook.Write(stream);
             return path;
         }
@@ -106,6 +108,19 @@ namespace WINAPP.Tests
                 Import(app, typeof(ProjectManager), "Project Manager", Workbook(Sheet("ProjectManager", Row("PM1", "Alice Tan"))));
                 ObjectSpace os = app.NewObjectSpace();
                 Assert.Equal(new[] { "Alice Tan", "Bob" }, os.GetObjects<ProjectManager>().Select(m => m.ProjectManagerName).OrderBy(n => n));
+            }
+        }
+
+        [Fact]
+        public void AnXlsxSheetImportsAndASheetWithAFailingRowSavesNothing()
+        {
+            using (TestApp app = new TestApp())
+            {
+                string xlsx = Workbook(new XSSFWorkbook(), ".xlsx", Sheet("ProjectManager", Row("PM1", "Alice")));
+                Assert.Equal("Data Import Completed", Import(app, typeof(ProjectManager), "Project Manager", xlsx));
+                string dateAsName = Workbook(Sheet("ProjectManager", Row("PM2", "Bob"), Row("PM3", new DateTime(2025, 3, 20))));
+                Assert.StartsWith("Data Import Failed: ", Import(app, typeof(ProjectManager), "Project Manager", dateAsName));
+                Assert.Equal(new[] { "Alice" }, app.NewObjectSpace().GetObjects<ProjectManager>().Select(m => m.ProjectManagerName));
             }
         }
 

@@ -184,6 +184,14 @@ namespace WINAPP.Tests
                 Project reloaded = app.NewObjectSpace().Session.GetObjectByKey<Project>(project.Oid);
                 Assert.Equal("plan", reloaded.FileAttachment.Single().Remarks);
                 Assert.Equal(projectFile.UpdatedBy, reloaded.FileAttachment[0].UpdatedBy);
+
+                reloaded.FileAttachment[0].Remarks = "plan B";
+                CustomerAttachment customerReloaded = reloaded.Session.GetObjectByKey<CustomerAttachment>(customerFile.Oid);
+                customerReloaded.Remarks = "contract";
+                reloaded.Session.CommitChanges();
+                ObjectSpace afterEdit = app.NewObjectSpace();
+                Assert.Equal("plan B", afterEdit.GetObjects<ProjectAttachment>().Single().Remarks);
+                Assert.Equal("contract", afterEdit.GetObjects<CustomerAttachment>().Single().Remarks);
             }
         }
     }

@@ -51,12 +51,12 @@ namespace WINAPP.Module {
                 return remarks;
             }
             set {
-                // An unchanged value returns early. Assignment goes straight to the field without
-                // SetPropertyValue, so no change notification is raised.
+                // An unchanged value returns early. Otherwise SetPropertyValue raises the change,
+                // so an edit of the remarks alone is saved.
                 if (remarks == value) {
                     return;
                 }
-                remarks = value;
+                SetPropertyValue<string>("Remarks", ref remarks, value);
             }
         }
     }

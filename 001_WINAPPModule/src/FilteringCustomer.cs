@@ -19,6 +19,7 @@ namespace WINAPP.Module {
     public class FilteringCustomer : BaseObject {
         public FilteringCustomer(Session session) : base(session) {
         }
+        [Delayed]
         public string Description {
             get { return GetDelayedPropertyValue<string>("Description"); }
             set { SetDelayedPropertyValue<string>("Description", value); }
@@ -26,7 +27,7 @@ namespace WINAPP.Module {
         /// <summary>
         /// CriteriaObjectTypeMember names this member, so renaming it breaks the criteria editor.
         /// </summary>
-        private Type ObjectType {
+        public Type ObjectType {
             get { return typeof(Customer); }
         }
         [ImmediatePostData]

@@ -21,15 +21,16 @@ namespace WINAPP.Module {
         public FilteringProjectManager(Session session)
             : base(session) {
         }
+        [Delayed]
         public string Description {
             get { return GetDelayedPropertyValue<string>("Description"); }
             set { SetDelayedPropertyValue<string>("Description", value); }
         }
         /// <summary>
-        /// The criteria editor reads this member through CriteriaObjectTypeMember. It is private
-        /// but still resolved by name.
+        /// The criteria editor reads this member through CriteriaObjectTypeMember. It is public,
+        /// because the type metadata that resolves it by name lists public members only.
         /// </summary>
-        private Type ObjectType {
+        public Type ObjectType {
             get { return typeof(ProjectManager); }
         }
         [ImmediatePostData]

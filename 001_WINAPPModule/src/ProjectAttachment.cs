@@ -55,9 +55,6 @@ namespace WINAPP.Module
 			set { SetPropertyValue<Project>("Project", ref project, value); }
 		}
 		
-		/// <summary>
-		/// Remarks is set without SetPropertyValue, so no change notification is raised.
-		/// </summary>
 		public string Remarks
         {
         	get { return remarks; }
@@ -66,7 +63,7 @@ namespace WINAPP.Module
         		if(remarks==value){
         			return ;
         		}
-				remarks = value;
+				SetPropertyValue<string>("Remarks", ref remarks, value);
         	}
         }		
         

@@ -95,6 +95,7 @@ namespace WINAPP.Module {
     public class FilteringProject : BaseObject {
         public FilteringProject(Session session) : base(session) { }
 
+        [Delayed]
         public string Description {
             // Delayed property: the value is fetched from the database only when it is first read.
             get { return GetDelayedPropertyValue<string>("Description"); }
@@ -112,7 +113,7 @@ namespace WINAPP.Module {
         /// <summary>
         /// Always Project, so every saved filter targets Project objects.
         /// </summary>
-        private Type ObjectType {
+        public Type ObjectType {
             get { return typeof(WINAPP.Module.Project); }
         }
 

@@ -86,8 +86,7 @@ namespace WINAPP.Module {
                 // The roll-up is skipped while XPO loads or saves, because the object is only
                 // being filled or written then. It also does nothing when the project did not
                 // change. When a task moves, the previous project is recomputed, so it drops this
-                // task's dates and totals. The new project is only updated here when there was no
-                // previous one.
+                // task's dates and totals, and then the new project, so it takes them in.
                 if ((!IsLoading && !IsSaving) && (prevProject != project)) {
                     (prevProject ?? project).UpdateTargetStartDate(true);
                     (prevProject ?? project).UpdateTargetEndDate(true);
@@ -95,6 +94,14 @@ namespace WINAPP.Module {
                     (prevProject ?? project).UpdateActualEndDate(true);
                     (prevProject ?? project).UpdateTotalManday(true);
                     (prevProject ?? project).UpdateTotalCost(true);
+                    if (prevProject != null && project != null) {
+                        project.UpdateTargetStartDate(true);
+                        project.UpdateTargetEndDate(true);
+                        project.UpdateActualStartDate(true);
+                        project.UpdateActualEndDate(true);
+                        project.UpdateTotalManday(true);
+                        project.UpdateTotalCost(true);
+                    }
                 }
             }
         }

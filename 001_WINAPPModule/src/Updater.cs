@@ -91,8 +91,11 @@ namespace WINAPP.Module {
                 // The layout is read from an embedded resource named
                 // "WINAPP.Module.EmbeddedReports.<name>.repx", so the report name must match the
                 // resource file name exactly.
-                report.LoadLayout(GetType().Assembly.GetManifestResourceStream("WINAPP.Module.EmbeddedReports." + reportName + ".repx"));
+                using (System.IO.Stream layout = GetType().Assembly.GetManifestResourceStream("WINAPP.Module.EmbeddedReports." + reportName + ".repx"))
+                    report.LoadLayout(layout);
                 reportData.SaveXtraReport(report);
+                // Disposing the object space also disposes its unit of work.
+                report.ObjectSpace.Dispose();
                 reportData.Save();
             }
         }

@@ -7,6 +7,7 @@ using DevExpress.Xpo;
 
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
+using NPOI.SS.UserModel;
 
 using WINAPP.Module;
 using WINAPP.Module;
@@ -230,27 +231,25 @@ namespace WINAPP.Module.Win
 			ExcelOpenFileDialog.Title = "Select Project Excel File for Data Import";
 			if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
 			{
-			   // FileMode.Open sits outside the try block. A missing file or a file locked by
-			   // another program throws out of this method, before anything is saved.
-			   FileStream fileStreamProject = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-               // The workbook constructor reads the whole stream into memory. That is why the
-               // stream can be closed on the next line while the sheet is still read afterwards.
-               HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamProject);
-               fileStreamProject.Close();
+			   // FileMode.Open sits outside the try block. A missing file, a file locked by
+			   // another program or a file that is no workbook throws out of this method, before
+			   // anything is saved. WorkbookFactory reads an .xls or an .xlsx whole into memory.
+			   // That is why the stream is closed here while the sheet is still read afterwards.
+			   IWorkbook hssfworkbook;
+			   using (FileStream fileStreamProject = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+			       hssfworkbook = WorkbookFactory.Create(fileStreamProject);
 				try
 				{
 				// GetSheet matches the sheet by name. If the workbook has no sheet with this name,
 				// the sheet is null, the next line throws, and the catch below ends the import
-				// with nothing read.
-				HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("Project");
+				// with nothing saved.
+				ISheet sheet = hssfworkbook.GetSheet("Project");
                 // The +1 skips the header row. For example, a header in row 0 plus five data rows
-                // gives PhysicalNumberOfRows = 6, so i runs from 1 to 5. PhysicalNumberOfRows
-                // counts only rows that exist, so the loop assumes the data rows are contiguous
-                // with no blank rows between them.
-                for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++) 
+                // gives LastRowNum = 5, so i runs from 1 to 5. A blank row between them does not
+                // exist in the sheet, so GetRow returns null for it and the row is skipped.
+                for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
 				{
-					// A row inside the range that does not exist makes GetRow return null. The
-					// call here then throws, and the catch ends the loop at that row.
+					if (sheet.GetRow(i) == null) continue;
 					int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                     string columnID = "";
                     // The key is read with ToString rather than StringCellValue, so a numeric key
@@ -332,10 +331,17 @@ namespace WINAPP.Module.Win
 
 				}
 				}
-				catch{}
-				// This code runs whether the loop finished or stopped at a failing row. Every row
-				// saved before the failure is committed, and the message always reports
-				// completion.
+				catch (Exception ex)
+				{
+					// A failing row, such as a text column holding a number, ends the import:
+					// Refresh drops every row read so far, so nothing is saved, and the error is
+					// shown.
+					ExcelOpenFileDialog.Dispose();
+					View.ObjectSpace.Refresh();
+					MessageBox.Show("Data Import Failed: " + ex.Message, "Project");
+					return;
+				}
+				// This code runs only when every row was read.
 				ExcelOpenFileDialog.Dispose();
 				// A single commit for the whole sheet, so the database changes only here. Refresh
 				// then reloads the list view so it shows the imported rows.
@@ -358,14 +364,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Customer Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamCustomer = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamCustomer);
-                fileStreamCustomer.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamCustomer = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamCustomer);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("Customer");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("Customer");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -456,7 +463,13 @@ namespace WINAPP.Module.Win
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Customer");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -475,14 +488,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Project Manager Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamProjectManager = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamProjectManager);
-                fileStreamProjectManager.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamProjectManager = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamProjectManager);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("ProjectManager");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("ProjectManager");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -509,7 +523,13 @@ namespace WINAPP.Module.Win
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Project Manager");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -529,14 +549,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Main Category Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamMainCategory = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamMainCategory);
-                fileStreamMainCategory.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamMainCategory = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamMainCategory);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("MainCategory");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("MainCategory");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -561,7 +582,13 @@ namespace WINAPP.Module.Win
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Main Category");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -580,14 +607,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Category Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamCategory = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamCategory);
-                fileStreamCategory.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamCategory = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamCategory);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("Category");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("Category");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -623,7 +651,13 @@ namespace WINAPP.Module.Win
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Category");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -642,14 +676,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Sub Category Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamSubCategory = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamSubCategory);
-                fileStreamSubCategory.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamSubCategory = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamSubCategory);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("SubCategory");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("SubCategory");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -683,7 +718,13 @@ namespace WINAPP.Module.Win
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Sub Category");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -702,14 +743,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Master Project Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamMasterProject = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamMasterProject);
-                fileStreamMasterProject.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamMasterProject = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamMasterProject);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("MasterProject");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("MasterProject");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -746,7 +788,13 @@ namespace WINAPP.Module.Win
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Master Project");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -766,14 +814,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Country Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamMyCountry = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamMyCountry);
-                fileStreamMyCountry.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamMyCountry = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamMyCountry);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("MyCountry");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("MyCountry");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -799,7 +848,13 @@ namespace WINAPP.Module.Win
 
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Country");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -818,14 +873,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Province Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamProvince = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamProvince);
-                fileStreamProvince.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamProvince = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamProvince);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("Province");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("Province");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -860,7 +916,13 @@ namespace WINAPP.Module.Win
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Province");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -879,14 +941,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select City Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamCity = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamCity);
-                fileStreamCity.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamCity = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamCity);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("City");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("City");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -921,7 +984,13 @@ namespace WINAPP.Module.Win
 
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "City");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -940,14 +1009,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select District Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamDistrict = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamDistrict);
-                fileStreamDistrict.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamDistrict = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamDistrict);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("District");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("District");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -982,7 +1052,13 @@ namespace WINAPP.Module.Win
 
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "District");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -1001,14 +1077,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Project Year Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamProjectYear = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamProjectYear);
-                fileStreamProjectYear.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamProjectYear = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamProjectYear);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("ProjectYear");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("ProjectYear");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -1037,7 +1114,13 @@ namespace WINAPP.Module.Win
 
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Project Year");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -1056,14 +1139,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Project Status Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamProjectStatus = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamProjectStatus);
-                fileStreamProjectStatus.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamProjectStatus = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamProjectStatus);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("ProjectStatus");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("ProjectStatus");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -1089,7 +1173,13 @@ namespace WINAPP.Module.Win
 
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Project Status");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -1108,14 +1198,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Project Type Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamProjectType = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamProjectType);
-                fileStreamProjectType.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamProjectType = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamProjectType);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("ProjectType");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("ProjectType");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -1141,7 +1232,13 @@ namespace WINAPP.Module.Win
 
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Project Type");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -1160,14 +1257,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Task Status Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamTaskStatus = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamTaskStatus);
-                fileStreamTaskStatus.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamTaskStatus = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamTaskStatus);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("TaskStatus");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("TaskStatus");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -1193,7 +1291,13 @@ namespace WINAPP.Module.Win
 
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Task Status");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();
@@ -1212,14 +1316,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Contact Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                FileStream fileStreamContact = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open);
-                HSSFWorkbook hssfworkbook = new HSSFWorkbook(fileStreamContact);
-                fileStreamContact.Close();
+                IWorkbook hssfworkbook;
+                using (FileStream fileStreamContact = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
+                    hssfworkbook = WorkbookFactory.Create(fileStreamContact);
                 try
                 {
-                    HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheet("Contact");
-                    for (int i = sheet.FirstRowNum + 1; i < sheet.PhysicalNumberOfRows; i++)
+                    ISheet sheet = hssfworkbook.GetSheet("Contact");
+                    for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
+                        if (sheet.GetRow(i) == null) continue;
                         int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
@@ -1245,7 +1350,13 @@ namespace WINAPP.Module.Win
 
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExcelOpenFileDialog.Dispose();
+                    View.ObjectSpace.Refresh();
+                    MessageBox.Show("Data Import Failed: " + ex.Message, "Contact");
+                    return;
+                }
                 ExcelOpenFileDialog.Dispose();
                 View.ObjectSpace.CommitChanges();
                 View.ObjectSpace.Refresh();

@@ -20,6 +20,10 @@ namespace DevExpress.Xpo
         public Type ElementType { get; private set; }
     }
 
+    /// <summary>Marks a member read and written through the delayed property accessors.</summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class DelayedAttribute : Attribute { }
+
     /// <summary>The members of an aggregated collection are deleted with their owner.</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public sealed class AggregatedAttribute : Attribute { }
