@@ -10,7 +10,6 @@ using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
 
 using WINAPP.Module;
-using WINAPP.Module;
 
 namespace WINAPP.Module.Win
 {
@@ -235,22 +234,21 @@ namespace WINAPP.Module.Win
 			   // another program or a file that is no workbook throws out of this method, before
 			   // anything is saved. WorkbookFactory reads an .xls or an .xlsx whole into memory.
 			   // That is why the stream is closed here while the sheet is still read afterwards.
-			   IWorkbook hssfworkbook;
+			   IWorkbook workbook;
 			   using (FileStream fileStreamProject = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-			       hssfworkbook = WorkbookFactory.Create(fileStreamProject);
+			       workbook = WorkbookFactory.Create(fileStreamProject);
 				try
 				{
 				// GetSheet matches the sheet by name. If the workbook has no sheet with this name,
 				// the sheet is null, the next line throws, and the catch below ends the import
 				// with nothing saved.
-				ISheet sheet = hssfworkbook.GetSheet("Project");
+				ISheet sheet = workbook.GetSheet("Project");
                 // The +1 skips the header row. For example, a header in row 0 plus five data rows
                 // gives LastRowNum = 5, so i runs from 1 to 5. A blank row between them does not
                 // exist in the sheet, so GetRow returns null for it and the row is skipped.
                 for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
 				{
 					if (sheet.GetRow(i) == null) continue;
-					int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                     string columnID = "";
                     // The key is read with ToString rather than StringCellValue, so a numeric key
                     // cell is accepted as well. For example, a cell holding 101 is read as "101".
@@ -265,7 +263,7 @@ namespace WINAPP.Module.Win
                     // When the cell is absent, the project gets DateTime.MinValue as its confirm
                     // date. Both the create path and the update path overwrite the stored date
                     // with this value.
-                    DateTime columnConfirmDateTime = DateTime.MinValue; ;
+                    DateTime columnConfirmDateTime = DateTime.MinValue;
                     if (sheet.GetRow(i).GetCell(3) != null)
                         columnConfirmDateTime = sheet.GetRow(i).GetCell(3).DateCellValue;
                     string columnMainCategory = "";
@@ -364,16 +362,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Customer Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamCustomer = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamCustomer);
+                    workbook = WorkbookFactory.Create(fileStreamCustomer);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("Customer");
+                    ISheet sheet = workbook.GetSheet("Customer");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -488,16 +485,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Project Manager Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamProjectManager = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamProjectManager);
+                    workbook = WorkbookFactory.Create(fileStreamProjectManager);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("ProjectManager");
+                    ISheet sheet = workbook.GetSheet("ProjectManager");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -549,16 +545,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Main Category Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamMainCategory = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamMainCategory);
+                    workbook = WorkbookFactory.Create(fileStreamMainCategory);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("MainCategory");
+                    ISheet sheet = workbook.GetSheet("MainCategory");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -607,16 +602,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Category Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamCategory = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamCategory);
+                    workbook = WorkbookFactory.Create(fileStreamCategory);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("Category");
+                    ISheet sheet = workbook.GetSheet("Category");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -676,16 +670,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Sub Category Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamSubCategory = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamSubCategory);
+                    workbook = WorkbookFactory.Create(fileStreamSubCategory);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("SubCategory");
+                    ISheet sheet = workbook.GetSheet("SubCategory");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -743,16 +736,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Master Project Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamMasterProject = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamMasterProject);
+                    workbook = WorkbookFactory.Create(fileStreamMasterProject);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("MasterProject");
+                    ISheet sheet = workbook.GetSheet("MasterProject");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -814,16 +806,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Country Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamMyCountry = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamMyCountry);
+                    workbook = WorkbookFactory.Create(fileStreamMyCountry);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("MyCountry");
+                    ISheet sheet = workbook.GetSheet("MyCountry");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -873,16 +864,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Province Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamProvince = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamProvince);
+                    workbook = WorkbookFactory.Create(fileStreamProvince);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("Province");
+                    ISheet sheet = workbook.GetSheet("Province");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -941,16 +931,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select City Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamCity = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamCity);
+                    workbook = WorkbookFactory.Create(fileStreamCity);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("City");
+                    ISheet sheet = workbook.GetSheet("City");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -1009,16 +998,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select District Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamDistrict = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamDistrict);
+                    workbook = WorkbookFactory.Create(fileStreamDistrict);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("District");
+                    ISheet sheet = workbook.GetSheet("District");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -1077,16 +1065,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Project Year Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamProjectYear = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamProjectYear);
+                    workbook = WorkbookFactory.Create(fileStreamProjectYear);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("ProjectYear");
+                    ISheet sheet = workbook.GetSheet("ProjectYear");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -1139,16 +1126,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Project Status Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamProjectStatus = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamProjectStatus);
+                    workbook = WorkbookFactory.Create(fileStreamProjectStatus);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("ProjectStatus");
+                    ISheet sheet = workbook.GetSheet("ProjectStatus");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -1198,16 +1184,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Project Type Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamProjectType = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamProjectType);
+                    workbook = WorkbookFactory.Create(fileStreamProjectType);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("ProjectType");
+                    ISheet sheet = workbook.GetSheet("ProjectType");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -1257,16 +1242,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Task Status Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamTaskStatus = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamTaskStatus);
+                    workbook = WorkbookFactory.Create(fileStreamTaskStatus);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("TaskStatus");
+                    ISheet sheet = workbook.GetSheet("TaskStatus");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
@@ -1316,16 +1300,15 @@ namespace WINAPP.Module.Win
             ExcelOpenFileDialog.Title = "Select Contact Excel File for Data Import";
             if (ExcelOpenFileDialog.ShowDialog() == DialogResult.OK)
             {
-                IWorkbook hssfworkbook;
+                IWorkbook workbook;
                 using (FileStream fileStreamContact = new FileStream(ExcelOpenFileDialog.FileName, FileMode.Open))
-                    hssfworkbook = WorkbookFactory.Create(fileStreamContact);
+                    workbook = WorkbookFactory.Create(fileStreamContact);
                 try
                 {
-                    ISheet sheet = hssfworkbook.GetSheet("Contact");
+                    ISheet sheet = workbook.GetSheet("Contact");
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         if (sheet.GetRow(i) == null) continue;
-                        int cellCount = sheet.GetRow(i).PhysicalNumberOfCells;
                         string columnID = "";
                         if (sheet.GetRow(i).GetCell(0) != null)
                             columnID = sheet.GetRow(i).GetCell(0).ToString();
