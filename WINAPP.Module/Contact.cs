@@ -226,10 +226,10 @@ namespace WINAPP.Module {
 
 		private Image _ContactPhoto;
 		/// <summary>
-		/// Size(-1) maps to an unlimited-length column, and the converter stores the Image as
-		/// bytes.
+		/// Size(SizeAttribute.Unlimited) maps to an unlimited-length column, and the converter stores
+		/// the Image as bytes.
 		/// </summary>
-		[Size(-1), ValueConverter(typeof(DevExpress.Xpo.Metadata.ImageValueConverter)), ImageEditor(ListViewImageEditorCustomHeight = 60, DetailViewImageEditorMode = ImageEditorMode.PictureEdit, ListViewImageEditorMode = ImageEditorMode.PictureEdit)]
+		[Size(SizeAttribute.Unlimited), ValueConverter(typeof(DevExpress.Xpo.Metadata.ImageValueConverter)), ImageEditor(ListViewImageEditorCustomHeight = 60, DetailViewImageEditorMode = ImageEditorMode.PictureEdit, ListViewImageEditorMode = ImageEditorMode.PictureEdit)]
 		public Image ContactPhoto {
 			get {
 				return _ContactPhoto;
@@ -240,7 +240,7 @@ namespace WINAPP.Module {
 		}
 
 		private string _Description;
-		[Size(-1), VisibleInListView(false), ImmediatePostData]
+		[Size(SizeAttribute.Unlimited), VisibleInListView(false), ImmediatePostData]
 		public string Description {
 			get {
 				return _Description;

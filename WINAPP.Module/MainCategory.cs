@@ -48,7 +48,7 @@ namespace WINAPP.Module {
 		}
 
 		private string _Description;
-		[Size(-1), VisibleInListView(false), ImmediatePostData]
+		[Size(SizeAttribute.Unlimited), VisibleInListView(false), ImmediatePostData]
 		public string Description {
 			get {
 				return _Description;

@@ -39,7 +39,7 @@ namespace WINAPP.Module {
         /// <summary>
         /// Unlimited-length text column.
         /// </summary>
-        [Size(-1)]
+        [Size(SizeAttribute.Unlimited)]
         [VisibleInListView(false)]
         [ImmediatePostData]
         public string Description {

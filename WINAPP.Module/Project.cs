@@ -270,7 +270,7 @@ public class Project : BaseObject
         private double estimatedCost;
         #endregion
 
-       [Size(-1)]
+       [Size(SizeAttribute.Unlimited)]
        [ImmediatePostData]
        [VisibleInListView(false)]
        public string Description

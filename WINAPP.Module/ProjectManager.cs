@@ -38,9 +38,9 @@ namespace WINAPP.Module {
         }
         string description;
         /// <summary>
-        /// Size(-1) maps to an unlimited-length text column.
+        /// Size(SizeAttribute.Unlimited) maps to an unlimited-length text column.
         /// </summary>
-        [Size(-1)]
+        [Size(SizeAttribute.Unlimited)]
         [VisibleInListView(false)]
         [ImmediatePostData]
         public string Description {
@@ -104,7 +104,7 @@ namespace WINAPP.Module {
 
         [ImmediatePostData]
         [CriteriaObjectTypeMember("ObjectType")]
-        [Size(-1)]
+        [Size(SizeAttribute.Unlimited)]
         public string Criterion {
             get { return GetPropertyValue<string>("Criterion"); }
             set { SetPropertyValue<string>("Criterion", value); }
@@ -158,7 +158,7 @@ namespace WINAPP.Module {
             set { SetPropertyValue<ProjectYear>("ProjectYear", ref projectYear, value); }
         }
         string description;
-        [Size(-1)]
+        [Size(SizeAttribute.Unlimited)]
         [ImmediatePostData]
         [VisibleInListView(false)]
         public string Description {

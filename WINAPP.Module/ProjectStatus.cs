@@ -30,7 +30,7 @@ namespace WINAPP.Module {
         string description;
         [ImmediatePostData]
         [VisibleInListView(false)]
-        [Size(-1)]
+        [Size(SizeAttribute.Unlimited)]
         public string Description {
             get { return description; }
             set { SetPropertyValue<string>("Description", ref description, value); }

@@ -29,7 +29,7 @@ namespace WINAPP.Module {
         }
         string description;
         [ImmediatePostData]
-        [Size(-1)]
+        [Size(SizeAttribute.Unlimited)]
         [VisibleInListView(false)]
         public string Description {
             get { return description; }

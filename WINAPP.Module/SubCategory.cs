@@ -53,7 +53,7 @@ namespace WINAPP.Module {
         }
         private string description;
         [ImmediatePostData]
-        [Size(-1)]
+        [Size(SizeAttribute.Unlimited)]
         [VisibleInListView(false)]
         public string Description {
             get { return description; }

@@ -190,7 +190,7 @@ namespace DevExpress.Persistent.BaseImpl
             get { return dataTypeName; }
             set { SetPropertyValue("DataTypeName", ref dataTypeName, value); }
         }
-        [Size(-1), CustomAttribute("AllowEdit", "false")]
+        [Size(SizeAttribute.Unlimited), CustomAttribute("AllowEdit", "false")]
         public string Content
         {
             get { return content; }

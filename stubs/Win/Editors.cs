@@ -42,7 +42,7 @@ namespace DevExpress.ExpressApp.Win.Editors
         }
     }
 
-    /// <summary>A text box for a string (multi-line for [Size(-1)]), a number or a nullable date;
+    /// <summary>A text box for a string (multi-line for an unlimited [Size]), a number or a nullable date;
     /// the text is parsed on write. The value counts as changed on leaving the box or on Enter.</summary>
     public class TextPropertyEditor : PropertyEditor
     {
