@@ -26,9 +26,9 @@ namespace WINAPP.Module
 			// The first item has no criterion and is selected by default.
 			this.FilteringProjectManagerAction.Items.Add(new ChoiceActionItem("-- ALL --",null));
 			
-				foreach(FilteringProjectManager a in (this.View as ListView).ObjectSpace.GetObjects<FilteringProjectManager>(null))
+				foreach(FilteringProjectManager item in (this.View as ListView).ObjectSpace.GetObjects<FilteringProjectManager>(null))
 				{
-					this.FilteringProjectManagerAction.Items.Add(new ChoiceActionItem(a.Description, a.Criterion));
+					this.FilteringProjectManagerAction.Items.Add(new ChoiceActionItem(item.Description, item.Criterion));
 				}
 			this.FilteringProjectManagerAction.SelectedIndex = 0; 
 		}
